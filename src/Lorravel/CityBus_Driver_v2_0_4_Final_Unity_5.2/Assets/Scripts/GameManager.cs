@@ -11,7 +11,8 @@ public class GameManager : MonoBehaviour {
 		Started,
 		Running,
 		Success,
-		Failed
+		Failed,
+		MainMenu
 	};
 
 	private State prevState;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class TestBed : MonoBehaviour {
+public class AICollision : MonoBehaviour {
 
 	private bool col;
 	private bool collision;
