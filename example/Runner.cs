@@ -34,11 +34,12 @@ public class Runner {
 				Input.touches.Clear();
 				if (w.Length > 2) Input.touches.Add(new Touch { position = new Vector2(Number(w, 1), Number(w, 2)) });
 				break;
+			case "set": Set(w.Length > 1 ? w[1] : "", w.Length > 2 ? w[2] : ""); break;
 			case "tilt": Input.acceleration = new Vector3(Number(w, 1), 0, 0); break;
 			case "pause": Engine.ApplicationPause(true); Frame(); break;
 			case "show": Show(); break;
 			case "where": Where(w.Length > 1 ? w[1] : ""); break;
-			default: output.WriteLine("commands: call TYPE.METHOD [ARGS], wait SECONDS, key NAME, touch [X Y], tilt X, pause, show, where NAME"); break;
+			default: output.WriteLine("commands: call TYPE.METHOD [ARGS], set NAME VALUE, wait SECONDS, key NAME, touch [X Y], tilt X, pause, show, where NAME"); break;
 		}
 		if (Quit) output.WriteLine("application quit");
 	}
@@ -75,6 +76,21 @@ public class Runner {
 		output.WriteLine("no method " + target + " taking " + args.Length + " argument(s)");
 	}
 
+	// What a touch on a toggle or a slider does; a toggle turned on turns its siblings off, as a toggle group.
+	void Set(string name, string value) {
+		GameObject g = GameObject.Find(name);
+		Toggle toggle = g == null ? null : g.GetComponent<Toggle>();
+		Slider slider = g == null ? null : g.GetComponent<Slider>();
+		if (toggle != null) {
+			toggle.isOn = value == "on" || value == "true";
+			if (toggle.isOn) {
+				foreach (Toggle other in Engine.Objects.Select(o => o.GetComponent<Toggle>()).Where(t => t != null && t != toggle && t.transform.parent == toggle.transform.parent)) other.isOn = false;
+			}
+		}
+		else if (slider != null) slider.value = Number(new[] { value }, 0);
+		else output.WriteLine("no toggle or slider " + name + " on screen");
+	}
+
 	// Every UI element active and enabled on screen, one a line.
 	void Show() {
 		foreach (GameObject g in Engine.Objects) {
@@ -82,10 +98,10 @@ public class Runner {
 			Selectable selectable = g.GetComponent<Selectable>();
 			if (selectable is Toggle && selectable.enabled) output.WriteLine("toggle " + g.name + (((Toggle)selectable).isOn ? " on" : " off"));
 			else if (selectable is Slider && selectable.enabled) output.WriteLine("slider " + g.name + " " + ((Slider)selectable).value.ToString("0.0", CultureInfo.InvariantCulture));
-			else if (selectable is Button && selectable.enabled) output.WriteLine("button " + g.name);
+			else if (selectable is Button && selectable.enabled) output.WriteLine("button " + g.name + Colour(selectable.colors.normalColor));
 			else if (graphic is Text) {
 				Text t = (Text)graphic;
-				if (t.enabled && t.text != "") output.WriteLine("text " + g.name + Colour(t.color) + ": " + t.text.Replace("\n", " / "));
+				if (t.enabled && t.text != "" && t.color.a > 0) output.WriteLine("text " + g.name + Colour(t.color) + ": " + t.text.Replace("\n", " / "));
 			}
 			else if (graphic != null && graphic.enabled) output.WriteLine((graphic is RawImage ? "raw image " : "image ") + g.name);
 		}
@@ -93,7 +109,7 @@ public class Runner {
 
 	static string Colour(Color c) {
 		string name = c.r > 0.5f && c.g < 0.5f ? "red" : c.b > 0.5f && c.r < 0.5f ? "blue" : c.g > 0.5f && c.r < 0.5f ? "green" : "";
-		if (c.a < 0.99f) name += (name == "" ? "" : ", ") + "fading " + Math.Max(c.a, 0).ToString("0.00", CultureInfo.InvariantCulture);
+		if (c.a < 0.99f) name += (name == "" ? "" : ", ") + "alpha " + Math.Max(c.a, 0).ToString("0.00", CultureInfo.InvariantCulture);
 		return name == "" ? "" : " (" + name + ")";
 	}
 

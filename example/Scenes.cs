@@ -8,6 +8,7 @@ public static partial class Scenes {
 		Engine.AddScene("MainMenu", MainMenu);
 		Engine.AddScene("VehicleSelect", VehicleSelect);
 		Engine.AddScene("LevelSelect", LevelSelect);
+		Engine.AddScene("Level1", Level1);
 	}
 
 	static GameObject Obj(string name, Transform parent = null, float x = 0, float y = 0, float z = 0, float yaw = 0) {
@@ -22,6 +23,13 @@ public static partial class Scenes {
 		GameObject g = new GameObject(name, typeof(RectTransform), typeof(T));
 		if (parent != null) g.transform.SetParent(parent);
 		return g.GetComponent<T>();
+	}
+
+	// A button with its image, as Unity makes one.
+	static Button Button(string name, Transform parent) {
+		Button b = UI<Button>(name, parent);
+		b.gameObject.AddComponent<Image>();
+		return b;
 	}
 
 	static Text Label(string name, Transform parent, string text = "") {
@@ -47,7 +55,7 @@ public static partial class Scenes {
 	static void MainMenu() {
 		Transform canvas = Obj("Canvas").transform;
 		Label("Title", canvas, "CityBus Driver");
-		foreach (string b in new[] { "PlayButton", "ResetButton", "RateButton", "FacebookButton" }) UI<Button>(b, canvas);
+		foreach (string b in new[] { "PlayButton", "ResetButton", "RateButton", "FacebookButton" }) Button(b, canvas);
 		MainMenuManager menu = Obj("MainMenuManager").AddComponent<MainMenuManager>();
 		menu.loadingImage = UI<Image>("loadingImage", canvas);
 	}
@@ -107,29 +115,29 @@ public static partial class Scenes {
 		select.neededXPText = Label("neededXPText", select.requirementsBar.transform);
 		select.neededLevelText = Label("neededLevelText", select.requirementsBar.transform);
 		select.lockedText = Label("lockedText", canvas);
-		foreach (string b in new[] { "PreviousButton", "NextButton" }) UI<Button>(b, canvas);
-		select.acceptButton = UI<Button>("acceptButton", canvas);
+		foreach (string b in new[] { "PreviousButton", "NextButton" }) Button(b, canvas);
+		select.acceptButton = Button("acceptButton", canvas);
 		select.loadingImage = UI<Image>("loadingImage", canvas);
 	}
 
 	static void LevelSelect() {
 		Transform canvas = Obj("Canvas").transform;
 		for (int i = 1; i <= 10; i++) {
-			LevelButton level = UI<Button>("Level_" + i, canvas).gameObject.AddComponent<LevelButton>();
+			LevelButton level = Button("Level_" + i, canvas).gameObject.AddComponent<LevelButton>();
 			level.lockedImage = UI<Image>("lockedImage", level.transform);
 		}
 		LevelSelectManager select = Obj("LevelSelectManager").AddComponent<LevelSelectManager>();
-		select.randomMissionButton = UI<Button>("SpareDriverButton", canvas);
-		UI<Button>("FreeDrivingButton", canvas);
-		UI<Button>("BackButton", canvas);
+		select.randomMissionButton = Button("SpareDriverButton", canvas);
+		Button("FreeDrivingButton", canvas);
+		Button("BackButton", canvas);
 		select.loadingImage = UI<Image>("loadingImage", canvas);
 		Window(Obj("FeedbackWindow").AddComponent<FeedbackWindow>(), canvas);
 	}
 
 	static void Window(FeedbackWindow w, Transform canvas) {
 		w.transform.SetParent(canvas);
-		w.windowBackground = UI<Image>("windowBackground", w.transform);
+		Background(w, out w.windowBackground);
 		w.text = Label("text", w.windowBackground.transform);
-		w.acceptButton = UI<Button>("acceptButton", w.windowBackground.transform);
+		w.acceptButton = Button("acceptButton", w.windowBackground.transform);
 	}
 }

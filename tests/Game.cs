@@ -23,6 +23,18 @@ public sealed class Game : IDisposable {
 		return output.ToString().Substring(start);
 	}
 
+	// From the main menu to level N with the selected vehicle; startGame when asked.
+	public string StartLevel(int level, bool start = true) {
+		PlayerPrefs.SetInt("levelUnlocked" + level, 1);
+		return Do("call MainMenuManager.levelSelect", "call VehicleSelectManager.loadLevelSelect", "call LevelSelectManager.loadMap1Level " + level)
+			+ (start ? Do("call GameManager.startGame") : "");
+	}
+
+	public static Transform Bus { get { return GameManager.ins.getBus(); } }
+	public static float Heading { get { return Bus.eulerAngles.y; } }
+	public static bool Lit(string lamp) { return GameObject.Find(lamp).GetComponent<MeshRenderer>().enabled; }
+	public static bool Playing(string name) { return GameObject.Find(name).audio.isPlaying; }
+
 	public static T Live<T>() where T : Component {
 		foreach (GameObject g in Engine.Objects) {
 			T c = g.GetComponent<T>();

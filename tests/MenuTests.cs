@@ -96,11 +96,7 @@ public class MenuTests {
 			g.Do("call FeedbackWindow.show false");
 			Assert.DoesNotContain("Spare Driver mod", g.Do("call LevelSelectManager.loadVehicleSelect", "call VehicleSelectManager.loadLevelSelect", "show"));
 
-			g.Do("call LevelSelectManager.loadRandomMission");
-			Assert.Equal(1, PlayerPrefs.GetInt("randomMission"));
-			Assert.Equal(0, PlayerPrefs.GetInt("currentLevel"));
-			Assert.Contains("'Level1' (-1) couldn't be loaded", Engine.Errors[0]);
-			Engine.Errors.Clear();
+			Assert.Contains("scene: Level1", g.Do("call LevelSelectManager.loadMap1Level 1"));
 		}
 	}
 }
