@@ -124,7 +124,7 @@ public static partial class Scenes {
 			int first = 3 * level - 2;
 			Obj("StartPoint_" + level, null, 0, 0, StopZ(first) - 80);
 			levels.levelBusStops[level - 1] = new LevelBusStops { busStops = new[] { GameObject.Find("BusStop" + first).transform, GameObject.Find("BusStop" + (first + 1)).transform, GameObject.Find("BusStop" + (first + 2)).transform } };
-			levels.levelTime[level - 1] = 240 + 20 * level;
+			levels.levelTime[level - 1] = 150 + 30 * level;
 			levels.levelImages[level - 1] = level % 2 == 1 ? new Sprite { name = "Level" + level } : null;
 			levels.levelStrings[level - 1] = level == 3 || level == 5 || level == 10 ? "" : "Level " + level + ": pick up the passengers at the next three stops and bring them to the last one before the time runs out.";
 		}

@@ -18,9 +18,9 @@ public class LevelTests {
 			shown = g.Do("call GameManager.startGame", "wait 2", "show");
 			Assert.DoesNotContain("titleText", shown);
 			Assert.Contains("text WarningTextManager (blue):  / Level: 1", shown);
-			Assert.Contains("text TimerText: 04:19", shown);
+			Assert.Contains("text TimerText: 02:59", shown);
 			Assert.Contains("text BusStopsText: 0/3", shown);
-			Assert.Contains("text TimerText: 04:14", g.Do("wait 5", "show"));
+			Assert.Contains("text TimerText: 02:54", g.Do("wait 5", "show"));
 		}
 	}
 

@@ -19,7 +19,7 @@ namespace UnityEngine {
 		internal static List<GameObject> objects = new List<GameObject>();
 		internal static List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
-		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<ValueTuple<Type, string, int>, MethodInfo> methods = new Dictionary<ValueTuple<Type, string, int>, MethodInfo>();
 		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
 		internal static int frame, loadedLevel = -1, pendingLevel = -1;
 		static int prefabDepth;
@@ -111,7 +111,7 @@ namespace UnityEngine {
 		}
 
 		internal static MethodInfo FindMethod(Type type, string name, int parameters) {
-			string key = type.FullName + "." + name + "/" + parameters;
+			ValueTuple<Type, string, int> key = ValueTuple.Create(type, name, parameters);
 			MethodInfo m;
 			if (!methods.TryGetValue(key, out m)) {
 				m = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
@@ -126,7 +126,7 @@ namespace UnityEngine {
 			MethodInfo method = FindMethod(m.GetType(), name, args.Length);
 			if (method == null && args.Length == 1) method = FindMethod(m.GetType(), name, 0);
 			if (method == null) return false;
-			object[] values = method.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType)).ToArray();
+			object[] values = args.Length == 0 ? null : method.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType)).ToArray();
 			try { method.Invoke(m, values); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 			return true;
