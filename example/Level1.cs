@@ -129,12 +129,46 @@ public static partial class Scenes {
 			levels.levelStrings[level - 1] = level == 3 || level == 5 || level == 10 ? "" : "Level " + level + ": pick up the passengers at the next three stops and bring them to the last one before the time runs out.";
 		}
 		Obj("StartPointRandomMission", null, 0, 0, -60);
+		Traffic();
 
 		GameManager game = Obj("GameManager").AddComponent<GameManager>();
 		game.gameObject.AddComponent<AudioSource>().loop = true;
 		game.buses = Buses();
 		game.busStopPointer = Obj("BusStopPointer").transform;
 		game.turnSignal = new AudioClip { name = "TurnSignal" };
+	}
+
+	// Beside level 1's route: a speed limit zone after the first stop, a traffic light, a one-way
+	// stretch and road works at the Spare Driver start, an AI car loop 470 to 700 m out, a plane.
+	static void Traffic() {
+		Box("SpeedLimit30", null, new Vector3(0, 1.5f, 120), new Vector3(12, 3, 40), "Untagged", true).gameObject.AddComponent<SpeedLimitManager>().maxSpeed = 30;
+		TrafficLightsEU light = Obj("TrafficLight1", null, 6, 0, 150).AddComponent<TrafficLightsEU>();
+		light.redTime = 20;
+		light.greenTime = 40;
+		Collider line = Box("LightViolation", light.transform, Vector3.zero, new Vector3(12, 3, 4), "Untagged", true);
+		line.transform.position = new Vector3(0, 1.5f, 152);
+		line.gameObject.AddComponent<LightViolation>();
+		Transform front = Obj("Front", line.transform).transform;
+		front.position = new Vector3(6, 1.5f, 150);
+		front.rotation = Quaternion.Euler(0, 180, 0);
+		Box("NoEntry", null, new Vector3(0, 1.5f, -78), new Vector3(8, 3, 6), "Untagged", true).gameObject.AddComponent<TrafficSignViolationManager>().msg = "No Entry!";
+		Box("RoadWorks", null, new Vector3(0, 1, -35), new Vector3(4, 2, 1));
+
+		Transform[] loop = new Transform[5];
+		float[,] points = { { -8, 700, 180 }, { -8, 600, 180 }, { -8, 470, 270 }, { -40, 470, 0 }, { -40, 700, 90 } };
+		for (int i = 0; i < loop.Length; i++) loop[i] = Obj("WayPoint" + i, null, points[i, 0], 0, points[i, 1], points[i, 2]).transform;
+		loop[1].tag = "WaitTrafficLight";
+		foreach (int speed in new[] { 8, 4 }) {
+			GameObject car = Obj("AICar" + speed, null);
+			Box("collider", Obj("body", car.transform).transform, new Vector3(0, 1.25f, 0), new Vector3(2, 2.5f, 4.5f), "AICar");
+			WheelAnimator wheels = Obj("Wheels", car.transform).AddComponent<WheelAnimator>();
+			wheels.wheels = new[] { Obj("WheelFL", wheels.transform, -0.9f, 0.3f, 1.4f).transform, Obj("WheelFR", wheels.transform, 0.9f, 0.3f, 1.4f).transform, Obj("WheelRL", wheels.transform, -0.9f, 0.3f, -1.4f).transform, Obj("WheelRR", wheels.transform, 0.9f, 0.3f, -1.4f).transform };
+			car.AddComponent<AICollision>();
+			AIMove move = car.AddComponent<AIMove>();
+			move.wayPoints = loop;
+			move.speed = speed;
+		}
+		Obj("Plane", null, 200, 300, 0, 90).AddComponent<AIPlane>();
 	}
 
 	static Transform Background(Component window, out Image background) {

@@ -30,14 +30,14 @@ public sealed class Game : IDisposable {
 			+ (start ? Do("call GameManager.startGame") : "");
 	}
 
-	// Drives up to z at no more than 12 m/s, brakes to a stop there, then serves the stop.
+	// Drives up to z at no more than 10 m/s, brakes to a stop there, then serves the stop.
 	public string ServeStopAt(float z) {
 		string said = Do("call GameManager.startAccel");
 		float v;
 		// until it would stop there, or the stop's own braking has stopped it
 		for (int i = 0; (v = Bus.rigidbody.velocity.magnitude) * v / 12 < z - Bus.position.z - 1 && (i < 10 || v > 0.01f); i++) {
 			Assert.True(i < 3000, "the bus did not get to " + z);
-			said += Do(v < 12 ? "wait 0.02" : "call GameManager.stopAccel");
+			said += Do(v < 10 ? "call GameManager.startAccel" : "call GameManager.stopAccel");
 		}
 		said += Do("call GameManager.startBrake", "wait 3", "show", "call GameManager.toggleDoors", "wait 3");
 		for (int i = 0; GameObject.Find("LoadingText").GetComponent<UnityEngine.UI.Image>().enabled; i++) {

@@ -99,7 +99,7 @@ public class LevelTests {
 	[Fact]
 	public void HarshBrakingCostsTenXP() {
 		using (Game g = new Game()) {
-			g.StartLevel(3);
+			g.StartLevel(3, false);
 			string shown = g.Do("call GameManager.startAccel", "wait 8", "call GameManager.startBrake", "wait 2", "show");
 			Assert.Contains("Harsh Braking! /  -10 XP", shown);
 			Assert.Contains("text XPText: -10", shown);
@@ -239,10 +239,10 @@ public class LevelTests {
 	[Fact]
 	public void HudCountsFramesStacksRedWarningsAndFadesThem() {
 		using (Game g = new Game()) {
-			g.StartLevel(1);
+			g.StartLevel(3, false);
 			string shown = g.Do("wait 1", "show");
 			Assert.Contains("text FPSCounter: 50.00", shown);
-			Assert.Contains("text WarningTextManager (blue):  / Level: 1", shown);
+			Assert.Contains("text WarningTextManager (blue):  / Level: 3", shown);
 
 			shown = g.Do("call GameManager.startAccel", "wait 8", "call GameManager.toggleDoors", "call GameManager.startAccel", "show");
 			Assert.Contains("text WarningTextManager (red): Slow Down! / Close the doors\n", shown);

@@ -70,8 +70,14 @@ namespace UnityEngine {
 	public static class Physics {
 		static readonly Dictionary<Tuple<Object, Object>, Tuple<Collider, Collider>> contacts = new Dictionary<Tuple<Object, Object>, Tuple<Collider, Collider>>();
 
+		static List<Collider> live = new List<Collider>();
+		static int liveFrame = -1;
+
+		// The enabled colliders of active objects, gathered once a frame.
 		static List<Collider> Live() {
-			List<Collider> list = new List<Collider>();
+			if (liveFrame == Engine.frame) return live;
+			liveFrame = Engine.frame;
+			List<Collider> list = live = new List<Collider>();
 			foreach (GameObject g in Engine.objects) {
 				if (!g.activeInHierarchy) continue;
 				foreach (Component c in g.components) {
@@ -115,6 +121,7 @@ namespace UnityEngine {
 				Animator a = g.GetComponent<Animator>();
 				if (a != null) a.Move(dt);
 			}
+			liveFrame = -1;
 			List<Collider> live = Live();
 			// Triggers: a pair is watched when one side has a rigidbody.
 			foreach (Collider t in live.Where(c => c.isTrigger)) {

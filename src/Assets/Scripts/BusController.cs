@@ -9,6 +9,7 @@ public class BusController : MonoBehaviour {
 	public float coastDeceleration = 0.5f;
 	public float wheelBase = 6.0f;
 	public float maxWheelAngle = 35.0f;
+	public float damagePerSpeed = 2.0f;
 	public Camera[] cameras;
 
 	private int steeringControl;
@@ -47,7 +48,7 @@ public class BusController : MonoBehaviour {
 		}
 
 		// turn as it moves, by the steer value
-		float steer = buttonSteer;
+		float steer = Mathf.Clamp (buttonSteer, -1.0f, 1.0f);
 		if (steeringControl == 0) {
 			steer = Mathf.Clamp (Input.acceleration.x * 1.8f * steeringSensitivity, -1.0f, 1.0f);
 		}
@@ -100,5 +101,20 @@ public class BusController : MonoBehaviour {
 			cameras [i].enabled = (i == cameraIndex);
 		}
 		GameManager.ins.setCamera (cameras [cameraIndex]);
+	}
+
+	void OnCollisionEnter(Collision collision) {
+		if (GameManager.ins == null) {
+			return;
+		}
+		GameManager.ins.setCollider (collision.collider);
+		GameManager.ins.giveDamage (collision.relativeVelocity.magnitude * damagePerSpeed);
+	}
+
+	void OnCollisionExit(Collision collision) {
+		if (GameManager.ins == null) {
+			return;
+		}
+		GameManager.ins.resetCollider ();
 	}
 }
