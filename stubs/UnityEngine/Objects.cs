@@ -182,7 +182,6 @@ namespace UnityEngine {
 			else rotation = Quaternion.Euler(eulers) * rotation;
 		}
 		public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
-		public void LookAt(Transform target) { LookAt(target.position); }
 	}
 
 	public class Behaviour : Component {
