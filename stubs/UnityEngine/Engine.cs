@@ -208,8 +208,6 @@ namespace UnityEngine {
 			GameObject g = new GameObject(source.name, t is RectTransform ? new[] { typeof(RectTransform) } : new Type[0]);
 			g.tag = source.tag;
 			if (!source.activeSelf) g.SetActive(false);
-			g.transform.localPosition = t.localPosition;
-			g.transform.localRotation = t.localRotation;
 			g.transform.localScale = t.localScale;
 			if (parent != null) g.transform.SetParent(parent);
 			g.transform.localPosition = t.localPosition;
