@@ -27,6 +27,7 @@ public class StopTests {
 
 			said = g.ServeStopAt(Scenes.StopZ(3)) + g.Do("show");
 			Assert.Contains("+50 XP", said);
+			Assert.DoesNotContain(Engine.Objects, o => o.name == "passenger");
 			Assert.Contains("text titleText (green): LEVEL COMPLETED!", said);
 			Assert.Contains("ad: banner shown at the bottom", said);
 			Assert.DoesNotContain("interstitial", said);

@@ -1364,7 +1364,7 @@ public class GameManager : MonoBehaviour {
 	//called per passenger
 	public void OnSinglePassengerUnLoaded() {
 		//remove a passenger from the bus
-		Transform body = bus.FindChild ("body_main");
+		Transform body = bus.FindChild ("Com");
 		Transform child = body.FindChild ("passenger");
 		if (child != null) {
 			Destroy (child.gameObject);
