@@ -34,7 +34,7 @@ public class Runner {
 				Input.touches.Clear();
 				if (w.Length > 2) Input.touches.Add(new Touch { position = new Vector2(Number(w, 1), Number(w, 2)) });
 				break;
-			case "set": Set(w.Length > 1 ? w[1] : "", w.Length > 2 ? w[2] : ""); break;
+			case "set": Set(w.Length > 1 ? w[1] : "", w.Length > 2 ? w[2] : ""); Frame(); break;
 			case "tilt": Input.acceleration = new Vector3(Number(w, 1), 0, 0); break;
 			case "pause": Engine.ApplicationPause(true); Frame(); break;
 			case "show": Show(); break;

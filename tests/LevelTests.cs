@@ -171,12 +171,14 @@ public class LevelTests {
 			Assert.Contains("toggle steeringWheelToggle off", shown);
 			Assert.Contains("Steering Sensitivity: 1.6", shown);
 			Assert.Contains("Steering Sensitivity: 1.0", g.Do("call SettingsWindow.resetSteeringSensitivity", "show"));
-			shown = g.Do("set steeringSensitivitySlider 1.6", "wait 0.1", "call SettingsWindow.applySettings", "show");
+			shown = g.Do("set steeringSensitivitySlider 1.6", "call SettingsWindow.applySettings", "show");
 			Assert.Equal(GameManager.State.Running, GameManager.ins.state);
 			Assert.Contains("button SteerLeft", shown);
 			Assert.DoesNotContain("steeringWheelImage", shown);
 			Assert.DoesNotContain("toggle", shown);
 			Assert.Equal(1.6f, PlayerPrefs.GetFloat("SteeringSensitivity"), 3);
+			g.Do("call GameManager.steerLeft");
+			Assert.Equal(-2 * 0.3f * 1.6f * 0.02f, GameManager.ins.steer, 4);
 
 			shown = g.Do("call GameManager.restartLevel", "call GameManager.showSettingsWindow true", "show");
 			Assert.Contains("toggle buttonToggle on", shown);
