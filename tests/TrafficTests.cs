@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -100,6 +101,31 @@ public class TrafficTests {
 			Assert.All(driven, d => Assert.True(d > 300));
 			Assert.True(stoppedBehind);
 			Assert.Equal(planeStart.x + 30 * 80, plane.position.x, 0);
+		}
+	}
+
+	[Fact]
+	public void AICarsGoOnPastALightAtEitherEndOfTheLoopAndANewCarStartsWhenEveryWaypointIsTaken() {
+		using (Game g = new Game()) {
+			g.StartLevel(1);
+			AIMove car8 = GameObject.Find("AICar8").GetComponent<AIMove>();
+			GameObject.Find("AICar4").GetComponent<AIMove>().reverse = true;
+			GameObject.Find("WayPoint0").tag = "WaitTrafficLightReverse";
+			GameObject.Find("WayPoint4").tag = "WaitTrafficLight";
+			g.Do("wait 100");
+			Vector3 before = car8.transform.position;
+			g.Do("wait 2");
+			Assert.True((car8.transform.position - before).magnitude > 1);
+
+			Transform stop = new GameObject("WayPointUnderTheBus").transform;
+			stop.position = Game.Bus.position;
+			stop.rotation = Game.Bus.rotation;
+			Transform added = Object.Instantiate(car8.transform, stop.position, stop.rotation) as Transform;
+			added.GetComponent<AIMove>().wayPoints = new[] { stop };
+			Thread placing = new Thread(() => g.Do("wait 0.1")) { IsBackground = true };
+			placing.Start();
+			Assert.True(placing.Join(5000), "placing the new car hangs");
+			Assert.Equal(1000, added.position.y);
 		}
 	}
 

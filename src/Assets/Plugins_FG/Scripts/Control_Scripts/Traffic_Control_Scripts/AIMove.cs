@@ -93,7 +93,7 @@ public class AIMove : MonoBehaviour {
 	void placeCar(){
 		bool placed = false;
 		
-		while(!placed){
+		if(!placed){
 			transform.position = wayPoints[currentWayPoint].position;
 			transform.rotation = wayPoints[currentWayPoint].rotation;		
 		
@@ -328,7 +328,7 @@ public class AIMove : MonoBehaviour {
 		
 			if(reverse){
 				if(wayPoints[currentWayPoint].CompareTag("WaitTrafficLightReverse")){
-					currentWayPoint --;
+					currentWayPoint = (currentWayPoint + wayPoints.Length - 1) % wayPoints.Length;
 
 					stop();
 					stopSlowly();
@@ -340,7 +340,7 @@ public class AIMove : MonoBehaviour {
 				currentWayPoint --;
 			}else{
 				if(wayPoints[currentWayPoint].CompareTag("WaitTrafficLight")){
-					currentWayPoint ++;
+					currentWayPoint = (currentWayPoint + 1) % wayPoints.Length;
 
 					stop();
 					stopSlowly();
