@@ -29,7 +29,11 @@ public class Runner {
 		switch (w[0]) {
 			case "call": if (w.Length > 1) Call(w[1], w.Skip(2).ToArray()); Frame(); break;
 			case "wait": Wait(Number(w, 1)); break;
-			case "key": Input.HoldKey((KeyCode)Enum.Parse(typeof(KeyCode), w.Length > 1 ? w[1] : "None", true)); Frame(); break;
+			case "key":
+				KeyCode key;
+				if (Enum.TryParse(w.Length > 1 ? w[1] : "None", true, out key)) Input.HoldKey(key);
+				else output.WriteLine("no key " + w[1]);
+				Frame(); break;
 			case "touch":
 				Input.touches.Clear();
 				if (w.Length > 2) Input.touches.Add(new Touch { position = new Vector2(Number(w, 1), Number(w, 2)) });
@@ -69,7 +73,7 @@ public class Runner {
 		foreach (MethodInfo m in type.GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(x => x.Name == target.Substring(dot + 1) && x.GetParameters().Length == args.Length)) {
 			object[] values;
 			try { values = m.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray(); }
-			catch (FormatException) { continue; }
+			catch (Exception e) when (e is FormatException || e is OverflowException || e is InvalidCastException) { continue; }
 			try { m.Invoke(live, values); } catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 			return;
 		}

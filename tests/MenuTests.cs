@@ -24,6 +24,7 @@ public class MenuTests {
 			Assert.Contains("scene: VehicleSelect", g.Do("call MainMenuManager.levelSelect"));
 			Assert.True(loading.gameObject.activeSelf);
 
+			Assert.Contains("no key Escpe", g.Do("key Escpe"));
 			g.Do("key Escape");
 			Assert.Contains("application quit", g.Do("key Escape"));
 		}
@@ -87,6 +88,7 @@ public class MenuTests {
 			Assert.False(GameObject.Find("Level_1").GetComponent<LevelButton>().lockedImage.gameObject.activeSelf);
 			Assert.True(GameObject.Find("Level_2").GetComponent<LevelButton>().lockedImage.gameObject.activeSelf);
 			Assert.DoesNotContain("scene:", g.Do("call LevelSelectManager.loadMap1Level 2"));
+			Assert.Contains("no method LevelSelectManager.loadMap1Level taking 1 argument(s)", g.Do("call LevelSelectManager.loadMap1Level 99999999999"));
 			Assert.Contains("scene: VehicleSelect", g.Do("key Escape"));
 
 			PlayerPrefs.SetInt("levelUnlocked10", 1);
