@@ -90,7 +90,7 @@ public class AICollision : MonoBehaviour {
 			if (hitLeft.collider!=null) {
 				if (frontHit.collider==null&&hitLeft.distance > 3.0f) {
 					// Assume its parked or trying to turn
-					collision = false;
+					collision = hitRight.collider!=null&&hitRight.distance <= 3.0f;
 				} else {
 					transform.position += transform.forward * Random.Range(-0.01f,-0.1f);
 				}
@@ -98,7 +98,7 @@ public class AICollision : MonoBehaviour {
 			if (hitRight.collider!=null) {
 				if (frontHit.collider==null&&hitRight.distance > 3.0f) {
 					// Assume its parked or trying to turn
-					collision = false;
+					collision = hitLeft.collider!=null&&hitLeft.distance <= 3.0f;
 				} else {
 					transform.position += transform.forward * Random.Range(-0.01f,-0.1f);
 				}

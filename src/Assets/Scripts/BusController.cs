@@ -55,7 +55,9 @@ public class BusController : MonoBehaviour {
 		float yawRate = speed / wheelBase * Mathf.Tan (steer * maxWheelAngle * Mathf.Deg2Rad) * Mathf.Rad2Deg;
 		transform.Rotate (new Vector3 (0.0f, yawRate * Time.deltaTime, 0.0f));
 
-		rigidbody.velocity = transform.forward * speed;
+		Vector3 velocity = transform.forward * speed;
+		velocity.y = rigidbody.velocity.y;
+		rigidbody.velocity = velocity;
 	}
 
 	public void setSteeringControl(int sc) {

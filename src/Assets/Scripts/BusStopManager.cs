@@ -48,6 +48,7 @@ public class BusStopManager : MonoBehaviour {
 	
 		if(transform.FindChild("BusStopIndicator") == null){
 			Debug.Log("BusStopIndicator is null. Did you use same bus stop twice in the level?");
+			return;
 		}
 		transform.FindChild("BusStopIndicator").gameObject.SetActive(bShow);
 	}

@@ -40,7 +40,7 @@ public class WarningTextManager : MonoBehaviour {
 
 	// Debriefing on success stop
 	public void printFeedback(string msg, bool erase, float dur) {
-		displayTime = dur;
+		float displayTime = dur;
 		if (erase) {
 			text.text = string.Empty;
 		}

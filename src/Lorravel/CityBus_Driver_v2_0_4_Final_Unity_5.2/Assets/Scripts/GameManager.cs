@@ -1642,7 +1642,7 @@ public class GameManager : MonoBehaviour {
 		float dotRight = Vector3.Dot (bus.rigidbody.velocity, bus.transform.right);
 		
 		float speed = 0.0f;
-		speed = (dotForward + dotRight) * 3.0f;
+		speed = Mathf.Sqrt (dotForward * dotForward + dotRight * dotRight) * 3.0f;
 		
 		if (speed < 0.0f) {
 			speed *= -1.0f;
