@@ -25,7 +25,7 @@ public class FPSCounter: MonoBehaviour {
 
 		if( timeleft <= 0.0 )
 		{
-			text.text  = "" + (accum/frames).ToString("f2");
+			text.text  = (accum/frames).ToString("f2");
 			timeleft = updateInterval;
 			accum = 0.0f;
 			frames = 0;

@@ -247,8 +247,8 @@ public class GameManager : MonoBehaviour {
 		doorCloseImage = GameObject.Find("DoorClose");
 		closeDoors();
 
-		leftSignalButton = (Button) GameObject.Find ("LeftSignalButton").GetComponent<Button>();
-		rightSignalButton = (Button) GameObject.Find ("RightSignalButton").GetComponent<Button>();
+		leftSignalButton = GameObject.Find ("LeftSignalButton").GetComponent<Button>();
+		rightSignalButton = GameObject.Find ("RightSignalButton").GetComponent<Button>();
 
 		damage = 0.0f;
 		damageBar = GameObject.Find("DamageBar").GetComponent<Image>();
@@ -280,9 +280,7 @@ public class GameManager : MonoBehaviour {
 	}
 
 	private void initBanner() {
-		string adUnitID = string.Empty;
-
-		adUnitID = androidBannerID;
+		string adUnitID = androidBannerID;
 
 		// NOTE: Create the banner view and load an ad passing in the ad request.
 		bannerView = new BannerView(adUnitID, AdSize.Banner, AdPosition.Bottom);
@@ -311,9 +309,7 @@ public class GameManager : MonoBehaviour {
 	}
 
 	public void initInterstitial() {
-		string adUnitID = string.Empty;
-
-		adUnitID = androidInterstitialID;
+		string adUnitID = androidInterstitialID;
 
 		// Create an interstitial.
 		interstitial = new InterstitialAd(adUnitID);
@@ -1275,7 +1271,7 @@ public class GameManager : MonoBehaviour {
 			doorCloseImage.transform.GetComponent<Button>().colors = cb;
 
 			doorAlerting = true;
-			yield return new WaitForSeconds(40.0f / 100.0f);
+			yield return new WaitForSeconds(0.4f);
 		}
 		
 		cb.normalColor = new Color(1.0f, 1.0f, 1.0f, 0.66f);
@@ -1641,8 +1637,7 @@ public class GameManager : MonoBehaviour {
 		float dotForward = Vector3.Dot (bus.rigidbody.velocity, bus.transform.forward);
 		float dotRight = Vector3.Dot (bus.rigidbody.velocity, bus.transform.right);
 		
-		float speed = 0.0f;
-		speed = Mathf.Sqrt (dotForward * dotForward + dotRight * dotRight) * 3.0f;
+		float speed = Mathf.Sqrt (dotForward * dotForward + dotRight * dotRight) * 3.0f;
 		
 		if (speed < 0.0f) {
 			speed *= -1.0f;

@@ -27,7 +27,7 @@ public class SpeedManager : MonoBehaviour {
 	void Update ()  
 	{
 		
-		text.text = string.Empty + string.Format("{0:0.}", GameManager.ins.getSpeed());
+		text.text = string.Format("{0:0.}", GameManager.ins.getSpeed());
 		
 
 	}

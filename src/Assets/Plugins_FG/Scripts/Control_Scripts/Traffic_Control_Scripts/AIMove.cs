@@ -190,9 +190,9 @@ public class AIMove : MonoBehaviour {
 			laneOffset = 10;	
 		}
 		if(reverse){
-			rightLane += ((wayPoints[currentWayPoint] as Transform).transform.right  * -laneOffset);
+			rightLane += wayPoints[currentWayPoint].right  * -laneOffset;
 		}else{
-			rightLane += ((wayPoints[currentWayPoint] as Transform).transform.right  * laneOffset);		
+			rightLane += wayPoints[currentWayPoint].right  * laneOffset;		
 		}
 		rightLane.y = 0.3f;
 

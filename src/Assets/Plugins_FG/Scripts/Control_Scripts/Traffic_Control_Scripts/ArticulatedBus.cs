@@ -94,8 +94,7 @@ public class ArticulatedBus : MonoBehaviour {
 	}
 
 	float getAngleDiff(Transform t1, Transform t2){
-		float f = Quaternion.Angle(t1.rotation, t2.rotation);
-		return f;
+		return Quaternion.Angle(t1.rotation, t2.rotation);
 	}
 
 	void FixedUpdate(){
