@@ -797,14 +797,14 @@ public class GameManager : MonoBehaviour {
 		PlayerPrefs.SetInt ("levelUnlocked" + (currentLevel + 1), 1);
 		PlayerPrefs.Save ();
 
-		int stats1 = PlayerPrefs.GetInt ("totalPassengersLoaded", 0);
-		stats1 += passengersLoaded;
-		PlayerPrefs.SetInt ("totalPassengersLoaded", stats1);
+		int totalPassengersLoaded = PlayerPrefs.GetInt ("totalPassengersLoaded", 0);
+		totalPassengersLoaded += passengersLoaded;
+		PlayerPrefs.SetInt ("totalPassengersLoaded", totalPassengersLoaded);
 		PlayerPrefs.Save ();
 		
-		int stats2 = PlayerPrefs.GetInt ("totalBusStopsCompleted", 0);
-		stats2 += busStopsCompleted;
-		PlayerPrefs.SetInt ("totalBusStopsCompleted", stats2);
+		int totalBusStopsCompleted = PlayerPrefs.GetInt ("totalBusStopsCompleted", 0);
+		totalBusStopsCompleted += busStopsCompleted;
+		PlayerPrefs.SetInt ("totalBusStopsCompleted", totalBusStopsCompleted);
 		PlayerPrefs.Save ();
 	}
 
@@ -1620,7 +1620,7 @@ public class GameManager : MonoBehaviour {
 		}
 	}
 
-	public void trafficSignViloation(string msg) {
+	public void trafficSignViolation(string msg) {
 		if (freeDriving) {
 			return;
 		}

@@ -46,18 +46,18 @@ public class StartupWindow : MonoBehaviour {
 		{		
 			int lev = GameManager.ins.getCurrentLevel()-1;
 			if(lev < 0) lev = 0;
-			string tit = "Level: " + GameManager.ins.getCurrentLevel();
+			string title = "Level: " + GameManager.ins.getCurrentLevel();
 
 			if(GameManager.ins.randomMission)
 			{
 				lev = 0;
-				tit = "Spare Driver";
+				title = "Spare Driver";
 			}
 
 			
 			Color c = new Color (0, 1, 0);
 			titleText.color = c;				
-			titleText.text = tit;
+			titleText.text = title;
 
 
 			levelText.text = LevelManager.ins.levelStrings [lev];

@@ -20,7 +20,7 @@ public class TrafficSignViolationManager : MonoBehaviour {
 			return;
 		}
 		if (other.gameObject.CompareTag ("PlayerBus")) {
-			GameManager.ins.trafficSignViloation (msg);
+			GameManager.ins.trafficSignViolation (msg);
 			checkTime = Time.time + 30.0f;
 		}
 	}
